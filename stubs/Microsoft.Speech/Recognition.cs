@@ -97,12 +97,13 @@ namespace Microsoft.Speech.Recognition
         private void Recognize(string utterance)
         {
             var alternates = new List<RecognizedPhrase>();
+            string heard   = utterance.ToLowerInvariant();
             lock (m_Grammars)
             {
                 foreach (Grammar grammar in m_Grammars)
                     foreach (string phrase in grammar.Phrases)
                     {
-                        float confidence = 1f - (float)Distance(utterance.ToLowerInvariant(), phrase.ToLowerInvariant()) / Math.Max(1, Math.Max(utterance.Length, phrase.Length));
+                        float confidence = 1f - (float)Distance(heard, phrase.ToLowerInvariant()) / Math.Max(1, Math.Max(utterance.Length, phrase.Length));
                         if (confidence > 0) alternates.Add(new RecognizedPhrase { Text = phrase, Confidence = confidence, Grammar = grammar });
                     }
             }
