@@ -19,7 +19,11 @@ namespace Microsoft.Speech.Synthesis
         public VoiceInfo VoiceInfo { get; internal set; }
     }
 
-    public class SpeakCompletedEventArgs : EventArgs { }
+    /// <summary>Cancelled is true for a text that SpeakAsyncCancelAll stopped.</summary>
+    public class SpeakCompletedEventArgs : System.ComponentModel.AsyncCompletedEventArgs
+    {
+        internal SpeakCompletedEventArgs(bool cancelled) : base(null, cancelled, null) { }
+    }
 
     public class SpeechSynthesizer : IDisposable
     {
@@ -56,7 +60,8 @@ namespace Microsoft.Speech.Synthesis
 
         public void SetOutputToNull() { lock (m_Lock) m_Output = null; }
 
-        /// <summary>Makes the WAV on a worker thread, writes it to the output set now, then raises SpeakCompleted.</summary>
+        /// <summary>Makes the WAV on a worker thread, writes it to the output set now, then raises SpeakCompleted;
+        /// a cancelled text writes nothing and raises it with Cancelled.</summary>
         public void SpeakAsync(string textToSpeak)
         {
             System.IO.Stream output;
@@ -75,15 +80,20 @@ namespace Microsoft.Speech.Synthesis
                     espeak.StandardInput.BaseStream.Write(text, 0, text.Length);
                     espeak.StandardInput.Close();
                     espeak.WaitForExit();
+                    bool cancelled;
                     lock (m_Lock)
                     {
                         m_Running.Remove(espeak);
-                        if (generation != m_Generation || espeak.ExitCode != 0) return;
-                        byte[] wave = System.IO.File.ReadAllBytes(file);
-                        if (output != null) output.Write(wave, 0, wave.Length);
+                        cancelled = generation != m_Generation;
+                        if (!cancelled)
+                        {
+                            if (espeak.ExitCode != 0) return;
+                            byte[] wave = System.IO.File.ReadAllBytes(file);
+                            if (output != null) output.Write(wave, 0, wave.Length);
+                        }
                     }
                     var handler = SpeakCompleted;
-                    if (handler != null) handler(this, new SpeakCompletedEventArgs());
+                    if (handler != null) handler(this, new SpeakCompletedEventArgs(cancelled));
                 }
                 finally
                 {
@@ -94,7 +104,7 @@ namespace Microsoft.Speech.Synthesis
             worker.Start();
         }
 
-        /// <summary>Stops every text still being made; none of them is written.</summary>
+        /// <summary>Stops every text still being made; none of them is written, and each completes as cancelled.</summary>
         public void SpeakAsyncCancelAll()
         {
             lock (m_Lock)
