@@ -649,6 +649,9 @@ namespace RenraTix
         {
             try
             {
+                // A cancelled text plays nothing: the stream already belongs to the newest text.
+                if (e.Cancelled) return;
+
                 // The synthesizer leaves the stream at its end; playback must read from the RIFF
                 // header at position 0.
                 m_SoundPlayer.Stream.Position = 0;                        // 12바이트 .. RIFF 오류 .. 스트림 처음으로 돌려 읽기

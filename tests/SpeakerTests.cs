@@ -25,6 +25,9 @@ namespace RenraTix.Tests
             byte[] normal = Spoken(speech, "speech synthesis for windows forms");
             speech.Speaker.SpeakingSpeed = 10;
             byte[] fast = Spoken(speech, "speech synthesis for windows forms");
+            // A text cancelled by the next Speak plays nothing; the next one is played whole.
+            speech.Speak("a longer text that the next call cancels before it is spoken");
+            Assert.Equal(fast, Spoken(speech, "speech synthesis for windows forms"));
 
             Assert.Equal("RIFF", System.Text.Encoding.ASCII.GetString(normal, 0, 4));
             Assert.Equal("WAVE", System.Text.Encoding.ASCII.GetString(fast, 8, 4));
