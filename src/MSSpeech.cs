@@ -68,16 +68,6 @@ namespace RenraTix
         /// </summary>
         private SendingSpeechValueEventHandler OnSendingSpeechValueEvent;
 
-        /// <summary>
-        /// 인식 메세지
-        /// </summary>
-        private SpeechValue ReturnSpeechValue { get; set; }
-
-        /// <summary>
-        /// 그룹 명
-        /// </summary>
-        private string ReturnGroupName { get; set; }
-
         public MSSpeechRecognizer(SpeechEnum.E_Language languagecode) : base(languagecode) 
         {
             // 인식 객체 초기화 예외사항 처리
@@ -379,13 +369,13 @@ namespace RenraTix
         /// <summary>
         /// Speaking 메세지 발송
         /// </summary>
-        public void SendingValueAfterEvent()
+        /// <param name="speechvalue">인식 메세지</param>
+        /// <param name="groupname">그룹 명</param>
+        public void SendingValueAfterEvent(SpeechValue speechvalue, string groupname)
         {
             try
             {
-                // Reads the shared fields set just before the thread started; a second recognition
-                // can overwrite them before this runs.
-                OnSendingSpeechValueEvent(ReturnSpeechValue, ReturnGroupName);
+                OnSendingSpeechValueEvent(speechvalue, groupname);
             }
             catch
             {
@@ -437,13 +427,10 @@ namespace RenraTix
                         // does not hold the recognition thread.
                         if (findSpeechGroup.IsBackground == true)
                         {
-                            ReturnSpeechValue = findSpeechValue;
-                            ReturnGroupName   = findSpeechGroup.GroupName;
-
                             System.Console.WriteLine("Thread Start");
 
-                            // 스래드로 이벤트 발생 구조
-                            var backgroundThread = new System.Threading.Thread(new System.Threading.ThreadStart(SendingValueAfterEvent));
+                            // 스래드로 이벤트 발생 구조 : 값과 그룹명은 스레드마다 따로 넘김
+                            var backgroundThread = new System.Threading.Thread(() => SendingValueAfterEvent(findSpeechValue, findSpeechGroup.GroupName));
                             backgroundThread.Start();
 
                             System.Console.WriteLine("Thread End");
