@@ -37,7 +37,10 @@ namespace RenraTix.Tests
 
         public void Say(params string[] lines) { foreach (string line in lines) m_Lines.Add(line); }
 
-        public override string ReadLine() { return m_Lines.Take(); }
+        /// <summary>How often the recognizer asked for an utterance: once more when it has handled the last one.</summary>
+        public int Listens;
+
+        public override string ReadLine() { System.Threading.Interlocked.Increment(ref Listens); return m_Lines.Take(); }
     }
 
     static class Wait

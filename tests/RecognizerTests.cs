@@ -66,6 +66,7 @@ namespace RenraTix.Tests
             form.Controls.Add(box);
             form.Shown += (sender, e) => { form.Activate(); box.Focus(); };
             Wait.Shown(form);
+            Wait.Until(() => (bool)form.Invoke(new System.Func<bool>(() => Form.ActiveForm == form)));   // SendKeys types into the active window only
             var microphone = new Microphone();
             var speech     = new TestSpeech(SpeechEnum.E_SpeechType.Recognizer);
             speech.AddRecognizingText("words", new List<string> { "hello" });
@@ -118,6 +119,7 @@ namespace RenraTix.Tests
             Assert.Equal(screen.UiThread, Wait.Next(screen.Threads));
             screen.Invoke(new MethodInvoker(screen.Hide));
             microphone.Say("bravo");
+            Wait.Until(() => microphone.Listens == 3);          // bravo is handled once the recognizer listens again
             screen.Invoke(new MethodInvoker(screen.Show));
             microphone.Say("charlie");
             Assert.Equal("charlie", Wait.Next(screen.Values));
